@@ -71,6 +71,10 @@ public partial class Board : BoxContainer
 			IncrementSteps();
 			ResetCounter();
 			MarkSurroundingSquaresAsAllowed(Level1Record[0]);
+			if (GameModeManager.Instance.Type == GameModeManager.GameType.Computer)
+			{
+				_ = ComputerMode();
+			}
 		}
 		else if (Step == 26)
 		{
@@ -376,8 +380,7 @@ public partial class Board : BoxContainer
 		var random = new Random();
 		FirstCell = (random.Next(1, GridSize - 1), random.Next(1, GridSize - 1));
 		GD.Print(FirstCell);
-		// Square 1 is always placed at row 2, column 4. FirstCell is only printed.
-		PlaceSquare(2, 4);
+		PlaceSquare(FirstCell.Item1, FirstCell.Item2);
 	}
 	
 	// Function to configure the square frame level
