@@ -7,17 +7,13 @@ namespace Godot
 	public enum HorizontalAlignment
 	{
 		Left,
-		Center,
-		Right,
-		Fill
+		Center
 	}
 
 	public enum VerticalAlignment
 	{
 		Top,
-		Center,
-		Bottom,
-		Fill
+		Center
 	}
 
 	public class Control : Node

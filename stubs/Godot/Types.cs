@@ -47,8 +47,7 @@ namespace Godot
 	{
 		None,
 		Left,
-		Right,
-		Middle
+		Right
 	}
 
 	public class InputEvent
