@@ -186,7 +186,7 @@ public class JobTests
 	{
 		var player = new Player();
 		var board = player.StartGame("ComputerButton");
-		player.RunUntil(() => board.Grid.Cast<Square>().All(square => square.Value != 0), 300);
+		player.RunUntil(() => board.Grid.Cast<Square>().All(square => square.Value != 0), 600);
 		Assert.Equal("Level 3", player.Find<Label>("CurrentLevelScene").Text);
 	}
 

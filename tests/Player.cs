@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.IO;
 using System.Linq;
 using System.Threading;
 using Godot;
@@ -18,6 +19,8 @@ public class Player
 
 	public Player()
 	{
+		// The solver prints every step it tries, millions of lines from some starts.
+		Console.SetOut(TextWriter.Null);
 		Scenes.Start(Tree);
 		Tree.Process(1 / 60.0);
 	}
