@@ -187,6 +187,7 @@ public partial class Board : BoxContainer
 			var done = await ComputeGame(Level1Record, Counter + 1, 26);
 			Step = _step;
 			Counter = _counter;
+			if (!done) return false;
 			// After each click the record holds Counter - 1 squares. For example, with Counter 5
 			// there are 4 squares, so index 4 is the first square the solver added. It must be
 			// read before the record is put back.
@@ -209,6 +210,7 @@ public partial class Board : BoxContainer
 			var done = await ComputeGame(Level2Record, Counter + 1, 26);
 			Step = _step;
 			Counter = _counter;
+			if (!done) return false;
 			var _square = Level2Record[Counter - 1];
 			for (int i = Counter - 1; i < Level2Record.Count; i++)
 			{
@@ -226,6 +228,7 @@ public partial class Board : BoxContainer
 			var done = await ComputeGame(Level3Record, Counter + 1, 26);
 			Step = _step;
 			Counter = _counter;
+			if (!done) return false;
 			var _square = Level3Record[Counter - 1];
 			for (int i = Counter - 1; i < Level3Record.Count; i++)
 			{

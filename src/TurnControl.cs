@@ -90,6 +90,8 @@ public partial class TurnControl : Godot.Control
 			{
 				GD.Print("Computer move failed");
 				InGameAlert.DisplayAlert("No Solution Found, Rollback.");
+				// The player's last move left no solution: undoing it gives the turn back.
+				Board.RollbackHandler(Board.Counter);
 			}
 		}
 		catch (Exception e)

@@ -74,16 +74,21 @@ public class RuleTests
 	}
 
 	[Fact]
-	public void ComputerWithNoMoveShowsTheRollbackAlertForThreeSeconds()
+	public void ComputerWithNoMoveShowsTheRollbackAlertForThreeSecondsAndUndoesThePlayersMove()
 	{
 		var player = new Player();
 		var board = player.StartGame("UserComputerButton");
 		var alert = player.Find<Label>("InGameAlertLabel");
-		Player.Click(board.AllowedSquares[0]);
+		var clicked = board.AllowedSquares[0];
+		Player.Click(clicked);
 		board.ClearAllowedSquare();
 
 		player.RunUntil(() => alert.Visible, 30);
 		Assert.Equal("No Solution Found, Rollback.", alert.Text);
+		player.Tree.Process(1 / 60.0);
+		Assert.False(Board.thinking);
+		Assert.Equal(2, board.Counter);
+		Assert.Equal(Square.SquareState.Allowed, clicked.State);
 		player.Seconds(2);
 		Assert.True(alert.Visible);
 		player.Seconds(1);
