@@ -897,6 +897,7 @@ public partial class Board : BoxContainer
 			var square = new Square();
 			square.SetProperty(squareProperties);
 			var existingSquare = Grid[square.Row, square.Col];
+			square.Free();
 			squares.Add(existingSquare);
 		}
 		return squares;

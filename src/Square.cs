@@ -61,6 +61,8 @@ public partial class Square : ColorRect
         };
         
         AddChild(_label);
+        // Fills the square, so the centred number sits in its middle.
+        _label.SetAnchorsAndOffsetsPreset(LayoutPreset.FullRect);
         State = SquareState.Blank;
         Row = 0;
         Col = 0;
@@ -99,6 +101,11 @@ public partial class Square : ColorRect
         if (State == SquareState.Allowed)
         {
             Color = OriginalColor;
+        }
+        // The cursor is no longer on this square, so TurnControl must not brighten it again.
+        if (Board.lastHovered == this)
+        {
+            Board.lastHovered = null;
         }
     }
     

@@ -18,6 +18,11 @@ namespace Godot
 
 	public class Control : Node
 	{
+		public enum LayoutPreset
+		{
+			FullRect
+		}
+
 		public bool Visible { get; set; } = true;
 		public Color Modulate { get; set; } = Colors.White;
 		public Vector2 Position { get; set; }
@@ -34,6 +39,11 @@ namespace Godot
 		}
 
 		public void AddThemeColorOverride(string name, Color color)
+		{
+		}
+
+		// Anchors and offsets only place a control when it is drawn, and nothing is drawn here.
+		public void SetAnchorsAndOffsetsPreset(LayoutPreset preset)
 		{
 		}
 	}

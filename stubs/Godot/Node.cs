@@ -57,6 +57,8 @@ namespace Godot
 
 		public void QueueFree() => tree?.QueueFree(this);
 
+		public void Free() => Remove();
+
 		public void Connect(string signal, Callable callable)
 		{
 			if (!connections.TryGetValue(signal, out var callables))
