@@ -789,9 +789,9 @@ public partial class Board : BoxContainer
 			return false;
 	}
 
-	public System.Collections.Generic.Dictionary<string, object> GetProperty()
+	public Dictionary<string, object> GetProperty()
 	{
-		System.Collections.Generic.Dictionary<string, object> dict = new System.Collections.Generic.Dictionary<string, object>
+		Dictionary<string, object> dict = new Dictionary<string, object>
 		{
 			{ "Grid", GetGridProperties() },
 			{ "Step", Step },
@@ -810,9 +810,9 @@ public partial class Board : BoxContainer
 	/// A key that is missing, or holds a value whose runtime type doesn't match exactly, leaves
 	/// that field unchanged.
 	/// </summary>
-	public void SetProperty(System.Collections.Generic.Dictionary<string, object> properties)
+	public void SetProperty(Dictionary<string, object> properties)
 	{
-		if (properties.TryGetValue("Grid", out var gridValue) && gridValue is System.Collections.Generic.List<System.Collections.Generic.List<System.Collections.Generic.Dictionary<string, int>>> gridProperties)
+		if (properties.TryGetValue("Grid", out var gridValue) && gridValue is List<List<Dictionary<string, int>>> gridProperties)
 		{
 			SetGridProperties(gridProperties);
 		}
@@ -829,30 +829,30 @@ public partial class Board : BoxContainer
 			// The level is stored as its integer value and cast back without a range check.
 			_level = (BoardLevel)level;
 		}
-		if (properties.TryGetValue("AllowedSquares", out var allowedSquaresValue) && allowedSquaresValue is System.Collections.Generic.List<System.Collections.Generic.Dictionary<string, int>> allowedSquaresProperties)
+		if (properties.TryGetValue("AllowedSquares", out var allowedSquaresValue) && allowedSquaresValue is List<Dictionary<string, int>> allowedSquaresProperties)
 		{
 			AllowedSquares = SetSquaresProperties(allowedSquaresProperties);
 		}
-		if (properties.TryGetValue("Level1Record", out var level1RecordValue) && level1RecordValue is System.Collections.Generic.List<System.Collections.Generic.Dictionary<string, int>> level1RecordProperties)
+		if (properties.TryGetValue("Level1Record", out var level1RecordValue) && level1RecordValue is List<Dictionary<string, int>> level1RecordProperties)
 		{
 			Level1Record = SetSquaresProperties(level1RecordProperties);
 		}
-		if (properties.TryGetValue("Level2Record", out var level2RecordValue) && level2RecordValue is System.Collections.Generic.List<System.Collections.Generic.Dictionary<string, int>> level2RecordProperties)
+		if (properties.TryGetValue("Level2Record", out var level2RecordValue) && level2RecordValue is List<Dictionary<string, int>> level2RecordProperties)
 		{
 			Level2Record = SetSquaresProperties(level2RecordProperties);
 		}
-		if (properties.TryGetValue("Level3Record", out var level3RecordValue) && level3RecordValue is System.Collections.Generic.List<System.Collections.Generic.Dictionary<string, int>> level3RecordProperties)
+		if (properties.TryGetValue("Level3Record", out var level3RecordValue) && level3RecordValue is List<Dictionary<string, int>> level3RecordProperties)
 		{
 			Level3Record = SetSquaresProperties(level3RecordProperties);
 		}
 	}
 
-	private System.Collections.Generic.List<System.Collections.Generic.List<System.Collections.Generic.Dictionary<string, int>>> GetGridProperties()
+	private List<List<Dictionary<string, int>>> GetGridProperties()
 	{
-		var gridProperties = new System.Collections.Generic.List<System.Collections.Generic.List<System.Collections.Generic.Dictionary<string, int>>>();
+		var gridProperties = new List<List<Dictionary<string, int>>>();
 		for (int i = 0; i < Grid.GetLength(0); i++)
 		{
-			var rowProperties = new System.Collections.Generic.List<System.Collections.Generic.Dictionary<string, int>>();
+			var rowProperties = new List<Dictionary<string, int>>();
 			for (int j = 0; j < Grid.GetLength(1); j++)
 			{
 				rowProperties.Add(Grid[i, j].GetProperty());
@@ -862,7 +862,7 @@ public partial class Board : BoxContainer
 		return gridProperties;
 	}
 
-	private void SetGridProperties(System.Collections.Generic.List<System.Collections.Generic.List<System.Collections.Generic.Dictionary<string, int>>> gridProperties)
+	private void SetGridProperties(List<List<Dictionary<string, int>>> gridProperties)
 	{
 		// Sizes come from the data, so more than GridSize rows or columns would go past the end of
 		// Grid.
@@ -875,9 +875,9 @@ public partial class Board : BoxContainer
 		}
 	}
 
-	private System.Collections.Generic.List<System.Collections.Generic.Dictionary<string, int>> GetSquaresProperties(System.Collections.Generic.List<Square> squares)
+	private List<Dictionary<string, int>> GetSquaresProperties(List<Square> squares)
 	{
-		var squaresProperties = new System.Collections.Generic.List<System.Collections.Generic.Dictionary<string, int>>();
+		var squaresProperties = new List<Dictionary<string, int>>();
 		foreach (var square in squares)
 		{
 			squaresProperties.Add(square.GetProperty());
@@ -889,9 +889,9 @@ public partial class Board : BoxContainer
 	/// A temporary Square is used only to read Row and Col. The list keeps the existing grid
 	/// squares, so records and Grid share the same objects.
 	/// </summary>
-	private System.Collections.Generic.List<Square> SetSquaresProperties(System.Collections.Generic.List<System.Collections.Generic.Dictionary<string, int>> squaresProperties)
+	private List<Square> SetSquaresProperties(List<Dictionary<string, int>> squaresProperties)
 	{
-		var squares = new System.Collections.Generic.List<Square>();
+		var squares = new List<Square>();
 		foreach (var squareProperties in squaresProperties)
 		{
 			var square = new Square();
