@@ -667,8 +667,7 @@ public partial class Board : BoxContainer
 	{
 		// Values run from 1 to 49 in row order. For example, 10 gives row 1, column 2.
 		var row = GetChild<VBoxContainer>((value - 1) / GridSize);
-		var targetSquare = row.GetChild<Square>((value - 1) % GridSize);
-		return targetSquare;
+		return row.GetChild<Square>((value - 1) % GridSize);
 	}
 
 	// Allowed squares are set back to blank and the list is cleared
@@ -715,8 +714,7 @@ public partial class Board : BoxContainer
 	public Square GetSquareByRowCol(int row, int col)
 	{
 		var rowSquare = GetChild<VBoxContainer>(row);
-		var targetSquare = rowSquare.GetChild<Square>(col);
-		return targetSquare; 
+		return rowSquare.GetChild<Square>(col);
 	}
 	
 	// Function to handle board rollback to previous record
@@ -791,7 +789,7 @@ public partial class Board : BoxContainer
 
 	public Dictionary<string, object> GetProperty()
 	{
-		Dictionary<string, object> dict = new Dictionary<string, object>
+		return new Dictionary<string, object>
 		{
 			{ "Grid", GetGridProperties() },
 			{ "Step", Step },
@@ -802,8 +800,6 @@ public partial class Board : BoxContainer
 			{ "Level2Record", GetSquaresProperties(Level2Record) },
 			{ "Level3Record", GetSquaresProperties(Level3Record) }
 		};
-		
-		return dict;
 	}
 
 	/// <summary>

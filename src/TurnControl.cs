@@ -61,10 +61,9 @@ public partial class TurnControl : Godot.Control
 			Board.thinking = false;
 			if (Board != null && Board.lastHovered != null)
 			{
-				Square lastHovered = Board.lastHovered;
 				// Re-fires the hover on the square under the cursor, since no enter event arrives
 				// while the mouse stays still.
-				lastHovered.OnMouseEntered();
+				Board.lastHovered.OnMouseEntered();
 			}
 		}
 		// Check if it is the computer's turn
