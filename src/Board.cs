@@ -627,26 +627,26 @@ public partial class Board : BoxContainer
 		// numbered index + 2.
 		if (index >= 0 && index < Level3Record.Count && index + 1 < Level2Record.Count)
 		{ 
-			var allowedSquares = new List<Square>();
-			var allowedSquares2 = new List<Square>();
+			var surroundingSquares = new List<Square>();
+			var lineSquares = new List<Square>();
 			
 			// Both marking passes change square states, so each result is copied and then cleared.
 			// Only the overlap is marked again below.
 			MarkSurroundingSquaresAsAllowed(Level3Record[index]);
-			allowedSquares.AddRange(AllowedSquares);
+			surroundingSquares.AddRange(AllowedSquares);
 			ClearAllowedSquare();
 			
 			MarkRowOrColSquaresAsAllowed(Level2Record[index + 1]);
-			allowedSquares2.AddRange(AllowedSquares);
+			lineSquares.AddRange(AllowedSquares);
 			ClearAllowedSquare();
 			
-			foreach (var square in allowedSquares)
+			foreach (var square in surroundingSquares)
 			{
-				foreach (var square2 in allowedSquares2)
+				foreach (var lineSquare in lineSquares)
 				{
 					// The next square must touch the previous level-3 square and also lie on the
 					// line of the matching ring square.
-					if (square.Row == square2.Row && square.Col == square2.Col)
+					if (square.Row == lineSquare.Row && square.Col == lineSquare.Col)
 					{
 						square.State = Square.SquareState.Allowed;
 						AllowedSquares.Add(square);
@@ -713,8 +713,8 @@ public partial class Board : BoxContainer
 
 	public Square GetSquareByRowCol(int row, int col)
 	{
-		var rowSquare = GetChild<VBoxContainer>(row);
-		return rowSquare.GetChild<Square>(col);
+		var rowContainer = GetChild<VBoxContainer>(row);
+		return rowContainer.GetChild<Square>(col);
 	}
 	
 	// Function to handle board rollback to previous record

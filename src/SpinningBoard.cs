@@ -3,16 +3,16 @@ using Godot;
 public partial class SpinningBoard : MeshInstance3D
 {
 	private float rotationSpeed = -1.6f;
-	private Label label;
-	private Label label2;
+	private Label loadingLabel;
+	private Label titleLabel;
 	private float timer = 0f;
 
 	public override void _Ready()
 	{
-		label = GetNode<Label>("../Label");
-		label2 = GetNode<Label>("../Label2");
-		label.Text = "Loading...";
-		label2.Text = "Number Game";
+		loadingLabel = GetNode<Label>("../Label");
+		titleLabel = GetNode<Label>("../Label2");
+		loadingLabel.Text = "Loading...";
+		titleLabel.Text = "Number Game";
 	}
 
     public override void _Process(double delta)
