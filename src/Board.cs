@@ -693,7 +693,7 @@ public partial class Board : BoxContainer
 		// The first placement always gets 1 and does not add to Step.
 		if (FirstLoad)
 		{
-			GD.Print($"Place Square {row}, {col} with value {1}");
+			GD.Print($"Place Square {row}, {col} with value 1");
 			ClickedSquare.Value = 1;
 			FirstLoad = false;
 		}
@@ -774,7 +774,7 @@ public partial class Board : BoxContainer
 			ClearAllowedSquare();
 			
 			Step = GetInitialStep(Level); // Reset the step back to the start of the current level
-		};
+		}
 	}
 
 	// This function is used to check if the game is dead ended 
