@@ -78,8 +78,8 @@ public partial class Square : ColorRect
             mouseEvent.Pressed && mouseEvent.ButtonIndex == MouseButton.Left)
         {
             // Restores the base colour before handlers run, since the handler may change State and
-            // leave the brightened colour stuck.
-            OnMouseExited();
+            // leave the brightened colour stuck. The cursor stays on the square, so it stays hovered.
+            Color = OriginalColor;
             OnSquareClickedEvent?.Invoke(this);
         }
     }

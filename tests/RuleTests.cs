@@ -80,6 +80,7 @@ public class RuleTests
 		var board = player.StartGame("UserComputerButton");
 		var alert = player.Find<Label>("InGameAlertLabel");
 		var clicked = board.AllowedSquares[0];
+		clicked.EmitSignal("mouse_entered");
 		Player.Click(clicked);
 		board.ClearAllowedSquare();
 
@@ -89,6 +90,8 @@ public class RuleTests
 		Assert.False(Board.thinking);
 		Assert.Equal(2, board.Counter);
 		Assert.Equal(Square.SquareState.Allowed, clicked.State);
+		// The cursor never left the clicked square, so it is brightened again.
+		Assert.NotEqual(clicked.OriginalColor, clicked.Color);
 		player.Seconds(2);
 		Assert.True(alert.Visible);
 		player.Seconds(1);
